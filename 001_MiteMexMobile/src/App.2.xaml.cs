@@ -11,19 +11,8 @@ using MiteMex.Mobile.Helpers;
 
 namespace MiteMex.Mobile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
-        public App()
-        {
-            this.InitializeComponent();
-
-            AppCenter.Start(ReleaseKeys.AppCenterDroidKey, typeof(Push));
-            // Two Start calls: the first passes the Android key bare, the second the iOS key with
-            // an "ios=" prefix. Each registers Push, so both run on every platform.
-            AppCenter.Start($"ios={ReleaseKeys.AppCenteriOSKey}", typeof(Push));
-        }
-
         /// <summary>
         /// Builds all shared resources in code.
         /// </summary>

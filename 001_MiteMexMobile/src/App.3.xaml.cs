@@ -1,17 +1,16 @@
 using MiteMex.Mobile.Helpers;
-using MiteMex.Mobile.Services.MockDataStore;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace MiteMex.Mobile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
-        public App()
+        /// <summary>
+        /// Runs in the constructor after InitializeComponent.
+        /// </summary>
+        private void InitializeSignInState()
         {
-            InitializeComponent();
-
             AppData.CurrentUser = AppSettings.UserEmail;
 
             // Only the anonymous or default email means signed out; any other stored value counts
@@ -30,36 +29,40 @@ namespace MiteMex.Mobile
                 AppData.IsSignedIn = true;
             }
 
-            Resources.Add("DataTemplate", new DataTemplate(() =>
+            Resources.Add("DataTemplate", new DataTemplate(LoadTabHeaderItemTemplate));
+        }
+
+        /// <summary>
+        /// Runs for each tab header, reading Primary and Awesome from the resources loaded above;
+        /// a missing key throws.
+        /// </summary>
+        private View LoadTabHeaderItemTemplate()
+        {
+            var selectionBar = new BoxView {
+                VerticalOptions = LayoutOptions.End, HeightRequest=5,
+                BackgroundColor = (Color)Resources["Primary"]};
+            selectionBar.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("IsSelected"));
+
+            var iconLabel = new Label {
+                FontFamily = (OnPlatform<string>)Resources["Awesome"],
+                FontSize = 30,
+                TextColor = (Color)Resources["Primary"],
+                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")};
+            iconLabel.SetBinding(Label.TextProperty, new TemplateBinding("Text"));
+
+            // Both children share one cell, so the 5-unit bar overlays the label's bottom
+            // edge.
+            var grid = new Grid
             {
-                // Runs for each item, reading Primary and Awesome from the resources loaded above;
-                // a missing key throws.
-                var selectionBar = new BoxView {
-                    VerticalOptions = LayoutOptions.End, HeightRequest=5,
-                    BackgroundColor = (Color)Resources["Primary"]};
-                selectionBar.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("IsSelected"));
-
-                var iconLabel = new Label {
-                    FontFamily = (string)Resources["Awesome"],
-                    FontSize = 30,
-                    TextColor = (Color)Resources["Primary"],
-                    HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")};
-                iconLabel.SetBinding(Label.TextProperty, new TemplateBinding("Text"));
-
-                // Both children share one cell, so the 5-unit bar overlays the label's bottom
-                // edge.
-                var grid = new Grid
+                BackgroundColor = Color.Transparent,
+                Children =
                 {
-                    BackgroundColor = Color.Transparent,
-                    Children =
-                    {
-                        selectionBar,
-                        iconLabel
-                    }
-                };
-                return grid;
-            }));
+                    selectionBar,
+                    iconLabel
+                }
+            };
+            return grid;
         }
     }
 }

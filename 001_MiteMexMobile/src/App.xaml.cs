@@ -21,6 +21,7 @@ namespace MiteMex.Mobile
         public App()
         {
             InitializeComponent();
+            InitializeSignInState();
 
             // A tracking failure is reported but must not stop the app from starting.
             try

@@ -1,8 +1,13 @@
+using System;
+
 namespace MiteMex.Mobile.Utils
 {
     internal static class Constants
     {
-        internal const string API_URI = "https://www.portal-api.example/api/";
+        /// <summary>
+        /// The MITEMEX_API_URI setting points the app at another server.
+        /// </summary>
+        internal static readonly string API_URI = Environment.GetEnvironmentVariable("MITEMEX_API_URI") ?? "https://www.portal-api.example/api/";
         internal const string API_ID = "YOUR_API_ID";
 
         //B2C
@@ -23,7 +28,7 @@ namespace MiteMex.Mobile.Utils
         internal static readonly string AUTHORITY = $"{AUTHORITY_BASE}{POLICY_SIGNUP_SIGNIN}";
 
         //Storage Account
-        internal const string STORAGE_ACCOUT_URL = "https://blobs.example";
+        internal static readonly string STORAGE_ACCOUT_URL = Environment.GetEnvironmentVariable("MITEMEX_STORAGE_URL") ?? "https://blobs.example";
         /// <summary>
         /// {0} is meant for a folder such as SMALL_IMAGES_FOLDER and {1} for a file name; the
         /// braces are doubled so they survive interpolation.
@@ -32,5 +37,6 @@ namespace MiteMex.Mobile.Utils
         internal static string EVENT_CONTENT_URL_TEMPLATE = $"{STORAGE_ACCOUT_URL}/events-description/{{0}}/{{1}}.html";
         internal static readonly string TEACHER_IMAGE_URL_TEMPLATE = $"{STORAGE_ACCOUT_URL}/teachers-images/{{0}}/{{1}}.jpg";
         internal static string EVENT_IMAGE_URL_TEMPLATE = $"{STORAGE_ACCOUT_URL}/events-images/{{0}}/{{1}}.jpg";
+        internal static readonly string PRIVACY_POLICY_URL = $"{STORAGE_ACCOUT_URL}/privacy-policy.html";
     }
 }

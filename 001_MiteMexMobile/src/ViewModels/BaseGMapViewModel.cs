@@ -1,6 +1,5 @@
 using MiteMex.Mobile.Models;
 using MiteMex.Mobile.Resx;
-using MiteMex.Mobile.Services;
 using MiteMex.Mobile.Utils;
 using MiteMex.Mobile.Views;
 using System;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms.GoogleMaps;
+using EventDetail = MiteMex.Mobile.Models.EventDetail;
 
 namespace MiteMex.Mobile.ViewModels
 {

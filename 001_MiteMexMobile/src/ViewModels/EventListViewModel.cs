@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Essentials;
 using Xamarin.Forms.GoogleMaps;
+using EventDetail = MiteMex.Mobile.Models.EventDetail;
 using static Microsoft.AppCenter.Crashes.Crashes;
 
 namespace MiteMex.Mobile.ViewModels

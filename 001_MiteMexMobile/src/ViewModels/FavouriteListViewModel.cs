@@ -8,7 +8,8 @@ namespace MiteMex.Mobile.ViewModels
     public class FavouriteListViewModel : LogoutViewModel
     {
         /// <summary>
-        /// Stays null until the background load has finished.
+        /// Stays null until the background load has finished, which then raises the changes of
+        /// Favourites and HasNoFavourites.
         /// </summary>
         List<Teacher> favourites;
         public FavouriteListViewModel() : base(true)
@@ -19,13 +20,15 @@ namespace MiteMex.Mobile.ViewModels
                                 // Favourites are stored as a JSON list under
                                 // "FavouriteTeachersV2". A missing key gives an empty list.
                                 favourites = Preferences.ContainsKey("FavouriteTeachersV2") ? JsonConvert.DeserializeObject<List<Teacher>>(Preferences.Get("FavouriteTeachersV2", "[]")) : new List<Teacher>();
+                OnPropertyChanged(nameof(Favourites));
+                OnPropertyChanged(nameof(HasNoFavourites));
                 IsBusy = false;
 
             });
 
         }
 
-        public bool HasNoFavourites => favourites.Count == 0;
+        public bool HasNoFavourites => favourites?.Count == 0;
 
         public List<Teacher> Favourites => favourites;
 

@@ -7,15 +7,11 @@ using MiteMex.Mobile.Models;
 
 using Xamarin.Forms;
 
-using Xamarin.Forms.Maps;
-
 using Xamarin.Forms.Xaml;
 
 using Xamarin.Forms.GoogleMaps;
 
 using Telerik.XamarinForms.DataControls.ListView;
-
-using Xamarin.Forms.GoogleMaps.Extensions;
 
 namespace MiteMex.Mobile.Views
 {
@@ -31,7 +27,7 @@ namespace MiteMex.Mobile.Views
             this.BindingContext = new EventListViewModel(this.eventMap);
         }
 
-        public EventList(TeacherDetail teacher)
+        public EventList(Models.TeacherDetail teacher)
         {
             InitializeComponent();
 

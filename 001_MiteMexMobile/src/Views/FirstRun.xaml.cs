@@ -21,7 +21,7 @@ namespace MiteMex.Mobile.Views {
                 // The button label doubles as sign-in state: only text equal to the Enter resource
                 // signs in, any other text signs out. The XAML starts it at Enter.
                 if (this.btnSignInSignOut.Text == Resx.AppResources.Enter) {
-                    await Utils.AuthenticationHelper.AuthenticateAsync(isRichPush: false);
+                    await Utils.AuthenticationHelper.AuthenticateAsync(retry: false);
                     this.UpdateSignInState(true);
                     await App.NavigationService.PopModalAsync();
                 }
