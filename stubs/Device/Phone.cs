@@ -1,7 +1,7 @@
 // Stands in for the phone: Launch starts the Android head's main launcher activity as Android
-// would (created and OnCreate called on the main thread); Screen shows the app as text; Run takes a
-// typed touch (tap TEXT, back, scroll, push KEY=VALUE..., link URL) and shows the screen once the
-// page is no longer busy. Everything that touches Forms runs on the main thread, posted and waited for.
+// would (created, and OnCreate called, on the main thread); Screen shows the app as text; Run takes
+// a typed touch (tap TEXT, back, scroll, push KEY=VALUE..., link URL) and shows the screen once the
+// page is no longer busy. All Forms work runs on the main thread, posted and waited for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace MiteMex.Device
         {
             Context.ActivityStarted += (context, intent) => current?.Note("opened: " + intent.DataString);
             CrossToastPopUp.Shown += message => current?.Note("toast: " + message);
-            Looper.Crashed += ex => current?.Note($"crash: {ex.GetType().Name}: {ex.Message}");
+            Looper.Crashed += ex => current?.Crash(ex);
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Phone), Page.AlertSignalName, (page, args) => current?.Open(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(Phone), Page.ActionSheetSignalName, (page, args) => current?.Open(args));
         }
@@ -49,8 +49,8 @@ namespace MiteMex.Device
 
         /// <summary>
         /// Starts the app: the Android head's activity marked [Activity(MainLauncher = true)] is created
-        /// and its OnCreate called on the main thread; returns once the first page is no longer busy.
-        /// One phone at a time: a new launch replaces the previous one.
+        /// and its OnCreate called on the main thread; returns once the first page is idle. One phone
+        /// at a time: a new launch replaces the previous one.
         /// </summary>
         public static Phone Launch()
         {
@@ -73,7 +73,6 @@ namespace MiteMex.Device
             var words = command.Trim().Split(new[] { ' ' }, 2);
             var argument = words.Length > 1 ? words[1].Trim() : string.Empty;
             string notice = null;
-            Task loading = null;
             try
             {
                 switch (words[0])
@@ -85,12 +84,13 @@ namespace MiteMex.Device
                         OnMainThread(Back);
                         break;
                     case "scroll":
-                        loading = OnMainThread(Scroll);
-                        notice = loading == null ? "no list to load more into" : null;
+                        var loading = OnMainThread(Scroll);
+                        notice = loading == null ? "no list that loads more" : null;
+                        loading?.Wait(BusyTimeout);
                         break;
                     case "push":
-                        var data = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))
-                            .ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : string.Empty);
+                        var data = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                            .Select(pair => pair.Split(new[] { '=' }, 2)).ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : string.Empty);
                         OnMainThread(() => Push.Deliver(data));
                         break;
                     case "link":
@@ -102,21 +102,18 @@ namespace MiteMex.Device
                         notice = "unknown command: " + words[0];
                         break;
                 }
-
-                loading?.Wait(BusyTimeout);
             }
             catch (Exception ex) when (!(ex is TimeoutException))
             {
-                ex = ex is AggregateException aggregate ? aggregate.GetBaseException() : ex;
-                Note($"crash: {ex.GetType().Name}: {ex.Message}");
+                // As on a phone, what the app throws while handling a touch ends up as a crash.
+                Crash(ex);
             }
 
             WaitUntilIdle();
-            var screen = Screen();
-            return notice == null ? screen : notice + "\n" + screen;
+            return notice == null ? Screen() : notice + "\n" + Screen();
         }
 
-        /// <summary>The screen as text, one shown thing a line, then what happened since the last command.</summary>
+        /// <summary>The screen, one shown thing a line, then what happened since the last command (toasts, what opened, crashes).</summary>
         public string Screen()
         {
             var lines = OnMainThread(() => Look().Select(shown => shown.Line).ToList());
@@ -128,10 +125,7 @@ namespace MiteMex.Device
             return string.Join("\n", lines);
         }
 
-        /// <summary>
-        /// Waits until no shown busy indicator is busy and no shown web view is loading, for half a
-        /// second in a row, or BusyTimeout at most.
-        /// </summary>
+        /// <summary>Waits until no shown busy indicator is busy and no shown web view loads, for half a second in a row (BusyTimeout at most).</summary>
         public void WaitUntilIdle()
         {
             var deadline = DateTime.UtcNow + BusyTimeout;
@@ -142,16 +136,13 @@ namespace MiteMex.Device
             }
         }
 
-        public void OnMainThread(Action action)
+        public void OnMainThread(Action action) => OnMainThread(() =>
         {
-            OnMainThread(() =>
-            {
-                action();
-                return true;
-            });
-        }
+            action();
+            return true;
+        });
 
-        /// <summary>Runs the function on the app's main thread and returns its result (or throws its exception).</summary>
+        /// <summary>Runs the function on the app's main thread and returns its result, or throws its exception.</summary>
         public T OnMainThread<T>(Func<T> function)
         {
             if (Looper.MyLooper() == Looper.MainLooper)
@@ -187,6 +178,12 @@ namespace MiteMex.Device
             }
         }
 
+        private void Crash(Exception ex)
+        {
+            ex = ex.GetBaseException();
+            Note($"crash: {ex.GetType().Name}: {ex.Message}");
+        }
+
         private void Open(object dialog)
         {
             lock (dialogs)
@@ -195,36 +192,27 @@ namespace MiteMex.Device
             }
         }
 
-        private object TopDialog()
+        private object[] Dialogs()
         {
             lock (dialogs)
             {
-                return dialogs.LastOrDefault();
+                return dialogs.ToArray();
             }
         }
 
         private string Tap(string text)
         {
-            var dialog = TopDialog();
+            var dialog = Dialogs().LastOrDefault();
             if (dialog != null)
             {
                 return Answer(dialog, text) ? null : $"no '{text}' in the open dialog";
             }
 
             var target = Look().FirstOrDefault(shown => shown.Texts.Any(t => t == text || Display(t) == text));
-            if (target == null)
+            var problem = target == null ? "not on screen" : !Enabled(target.Element) ? "disabled" : target.Tap == null ? "nothing happens" : null;
+            if (problem != null)
             {
-                return $"not on screen: {text}";
-            }
-
-            if (!Enabled(target.Element))
-            {
-                return $"disabled: {text}";
-            }
-
-            if (target.Tap == null)
-            {
-                return $"nothing happens: {text}";
+                return $"{problem}: {text}";
             }
 
             target.Tap();
@@ -254,10 +242,10 @@ namespace MiteMex.Device
             return true;
         }
 
-        /// <summary>As Android's back key: closes an open dialog, else the top page handles it (a navigation page pops, a modal page closes).</summary>
+        /// <summary>As Android's back key: cancels an open dialog, else the top page handles it (a navigation page pops, a modal page closes).</summary>
         private void Back()
         {
-            var dialog = TopDialog();
+            var dialog = Dialogs().LastOrDefault();
             if (dialog != null)
             {
                 Answer(dialog, (dialog as AlertArguments)?.Cancel ?? (dialog as ActionSheetArguments)?.Cancel);
@@ -265,23 +253,21 @@ namespace MiteMex.Device
             }
 
             var main = Application.Current?.MainPage;
-            var modals = main?.Navigation.ModalStack;
-            (modals?.Count > 0 ? modals[modals.Count - 1] : main)?.SendBackButtonPressed();
+            (main?.Navigation.ModalStack.LastOrDefault() ?? main)?.SendBackButtonPressed();
         }
 
-        /// <summary>Scrolls the shown load-on-demand list to its last item; returns the load it starts.</summary>
+        /// <summary>Scrolls the shown list that loads on demand to its last item; returns the load that starts.</summary>
         private Task Scroll()
         {
             var list = Look().Select(shown => shown.Element).OfType<RadListView>()
                 .FirstOrDefault(l => l.IsLoadOnDemandEnabled && l.ItemsSource is ListViewLoadOnDemandCollection);
-            if (list == null)
+            if (!(list?.ItemsSource is ListViewLoadOnDemandCollection source) || source.Count == 0)
             {
-                return null;
+                return list == null ? null : Task.CompletedTask;
             }
 
-            var source = (ListViewLoadOnDemandCollection)list.ItemsSource;
-            list.ScrollItemIntoView(source.Count > 0 ? source[source.Count - 1] : null);
-            return source.Count > 0 ? source.LoadMoreAsync() : Task.CompletedTask;
+            list.ScrollItemIntoView(source[source.Count - 1]);
+            return source.LoadMoreAsync();
         }
 
         private string Link(string url)
@@ -296,13 +282,12 @@ namespace MiteMex.Device
             return null;
         }
 
-        /// <summary>What the screen shows, in order: page, title, toolbar items, the page's content, open dialogs.</summary>
+        /// <summary>What the screen shows, in order: the page, its title and toolbar items, its content, open dialogs.</summary>
         private List<Shown> Look()
         {
             var list = new List<Shown>();
             var main = Application.Current?.MainPage;
-            var modals = main?.Navigation.ModalStack;
-            var page = modals?.Count > 0 ? modals[modals.Count - 1] : main;
+            var page = main?.Navigation.ModalStack.LastOrDefault() ?? main;
             while (page is IPageContainer<Page> container && container.CurrentPage != null)
             {
                 page = container.CurrentPage;
@@ -321,31 +306,20 @@ namespace MiteMex.Device
 
             foreach (var item in page.ToolbarItems)
             {
-                list.Add(new Shown("toolbar", item.Text, item.IsEnabled ? null : "disabled") { Tap = ((IMenuItemController)item).Activate, Texts = { item.Text } });
+                list.Add(new Shown("toolbar", item.Text, item.IsEnabled ? null : "disabled", item.Text) { Tap = ((IMenuItemController)item).Activate });
             }
 
             Walk(page, list);
-            lock (dialogs)
+            foreach (var dialog in Dialogs())
             {
-                foreach (var dialog in dialogs)
-                {
-                    list.Add(dialog is AlertArguments alert
-                        ? new Shown("alert", $"{alert.Title} | {alert.Message} |{Buttons(alert.Accept, alert.Cancel)}")
-                        : Sheet((ActionSheetArguments)dialog));
-                }
+                var sheet = dialog as ActionSheetArguments;
+                var alert = dialog as AlertArguments;
+                var buttons = sheet?.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }) ?? new[] { alert.Accept, alert.Cancel };
+                var title = sheet == null ? $"alert: {alert.Title} | {alert.Message}" : "sheet: " + sheet.Title;
+                list.Add(new Shown(title + " |" + string.Concat(buttons.Where(b => b != null).Select(b => $" [{b}]")), string.Empty));
             }
 
             return list;
-        }
-
-        private static Shown Sheet(ActionSheetArguments sheet)
-        {
-            return new Shown("sheet", $"{sheet.Title} |{Buttons(sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).ToArray())}");
-        }
-
-        private static string Buttons(params string[] buttons)
-        {
-            return string.Concat(buttons.Where(b => b != null).Select(b => $" [{b}]"));
         }
 
         private static void Walk(Element element, List<Shown> list)
@@ -358,31 +332,32 @@ namespace MiteMex.Device
             switch (element)
             {
                 case TabViewHeaderItem tab:
-                    list.Add(Tappable("tab", tab, tab.Text, tab.IsSelected ? "selected" : null));
+                    list.Add(Tappable("tab", tab, tab.IsSelected ? "selected" : null, tab.Text));
                     return;
                 case Label label:
                     var text = label.FormattedText?.ToString() ?? label.Text;
                     if (!string.IsNullOrEmpty(text))
                     {
-                        list.Add(Tappable("label", label, text));
+                        list.Add(Tappable("label", label, null, text));
                     }
 
                     return;
                 case Button button:
-                    var shown = Tappable("button", button, button.Text);
+                    var shown = Tappable("button", button, null, button.Text);
                     shown.Tap = ((IButtonController)button).SendClicked;
                     list.Add(shown);
                     return;
                 case WebView web:
+                    // Shown now: the platform gives it its renderer (once), which loads its source.
                     var control = (Platform.GetRenderer(web) as WebViewRenderer)?.Control;
                     list.Add(new Shown("web", $"{control?.Url} height {web.HeightRequest}", control?.BackgroundColor.A == 0 ? "transparent" : null)
                     {
                         Element = web,
-                        Busy = control != null && control.Progress < 100,
+                        Busy = control?.Progress < 100,
                     });
                     return;
                 case Map map:
-                    list.Add(new Shown("map", $"{map.Pins.Count} pins") { Element = map });
+                    list.Add(new Shown("map", $"{map.Pins.Count} pins"));
                     foreach (var pin in map.Pins)
                     {
                         var icon = pin.Icon == null ? "default" : pin.Icon.Type == BitmapDescriptorType.Stream ? $"image {pin.Icon.Stream.Length} bytes" : "view";
@@ -394,7 +369,7 @@ namespace MiteMex.Device
                     list.Add(new Shown("busy", string.Empty) { Busy = true });
                     break;
                 case RadSideDrawer drawer when drawer.IsOpen:
-                    // The open drawer lies over the main content: it comes first.
+                    // The open drawer lies over the main content, so it comes first.
                     Walk(drawer.DrawerContent, list);
                     Walk(drawer.MainContent, list);
                     return;
@@ -402,13 +377,11 @@ namespace MiteMex.Device
                     list.Add(new Shown("list", $"{listView.Children.Count} items") { Element = listView });
                     foreach (var itemView in listView.Children.Where(v => v.IsVisible))
                     {
+                        // An item is one line of its texts; a tap on any of them taps the item.
                         var parts = new List<Shown>();
                         Walk(itemView, parts);
-                        var texts = parts.SelectMany(part => part.Texts).ToList();
-                        var item = Tappable("item", itemView, string.Join(" | ", texts));
-                        item.Texts.Clear();
-                        item.Texts.AddRange(texts);
-                        list.Add(item);
+                        var texts = parts.SelectMany(part => part.Texts).ToArray();
+                        list.Add(Tappable("item", itemView, null, texts));
                     }
 
                     return;
@@ -420,19 +393,15 @@ namespace MiteMex.Device
             }
         }
 
-        /// <summary>A shown text that a tap reaches through the nearest tap gesture on it or an ancestor.</summary>
-        private static Shown Tappable(string kind, Element element, string text, string mark = null)
+        /// <summary>Shown texts that a tap reaches through the nearest tap gesture on the element or an ancestor.</summary>
+        private static Shown Tappable(string kind, Element element, string mark, params string[] texts)
         {
-            var shown = new Shown(kind, text, Enabled(element) ? mark : "disabled") { Element = element, Texts = { text } };
-            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            var shown = new Shown(kind, string.Join(" | ", texts), Enabled(element) ? mark : "disabled", texts) { Element = element };
+            for (var e = element; e != null && shown.Tap == null && !(e is Page); e = e.Parent)
             {
                 var view = e as View;
                 var gesture = view?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                if (gesture != null)
-                {
-                    shown.Tap = () => gesture.SendTapped(view);
-                    break;
-                }
+                shown.Tap = gesture == null ? (Action)null : () => gesture.SendTapped(view);
             }
 
             return shown;
@@ -451,7 +420,7 @@ namespace MiteMex.Device
             return true;
         }
 
-        /// <summary>Icon glyphs (private use characters, e.g. Font Awesome) as U+XXXX; line breaks as " / ".</summary>
+        /// <summary>Icon glyphs (private use characters, e.g. Font Awesome's) as U+XXXX; line breaks as " / ".</summary>
         private static string Display(string text)
         {
             var builder = new StringBuilder();
@@ -465,14 +434,16 @@ namespace MiteMex.Device
 
         private sealed class Shown
         {
-            public Shown(string kind, string text, string mark = null)
+            public Shown(string kind, string text, string mark = null, params string[] texts)
             {
-                Line = Display($"{kind}: {text}{(mark == null ? null : $" [{mark}]")}");
+                Line = Display(kind + (text.Length == 0 ? null : ": " + text) + (mark == null ? null : $" [{mark}]"));
+                Texts = texts;
             }
 
             public string Line { get; }
 
-            public List<string> Texts { get; } = new List<string>();
+            /// <summary>The texts a tap can name.</summary>
+            public string[] Texts { get; }
 
             public Element Element { get; set; }
 

@@ -12,10 +12,6 @@ namespace Android.App
         public string Label { get; set; }
 
         public bool MainLauncher { get; set; }
-
-        public string Icon { get; set; }
-
-        public string Theme { get; set; }
     }
 
     public class Activity : Context

@@ -37,11 +37,6 @@ namespace Android.Graphics
         public static Color Transparent => new Color(0);
 
         public byte A => (byte)((uint)argb >> 24);
-
-        public int ToArgb()
-        {
-            return argb;
-        }
     }
 }
 

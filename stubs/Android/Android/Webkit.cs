@@ -1,8 +1,8 @@
 // Stands in for Android.Webkit (Mono.Android): WebView, WebViewClient and IWebResourceRequest.
 // The stand-in WebView renders nothing: loading fetches the page off the main thread, takes a
-// content height from its text (24 px for each non-blank line once scripts, styles and tags are
-// stripped, <br> and the ends of block elements counting as line ends), then calls the client's
-// OnPageFinished on the main thread.
+// content height from its text, then calls the client's OnPageFinished on the main thread. The
+// height: scripts, styles and tags are stripped (<br> and the ends of block elements end a line),
+// each non-blank line wraps at 40 characters (a phone's width), and each line is 24 px high.
 using System;
 using System.Linq;
 using System.Net;
@@ -43,6 +43,7 @@ namespace Android.Webkit
     public class WebView
     {
         public const int LineHeight = 24;
+        public const int LineLength = 40;
         private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         private WebViewClient client = new WebViewClient();
         private int loads;
@@ -127,9 +128,9 @@ namespace Android.Webkit
         private static int MeasureHeight(string html)
         {
             var text = Regex.Replace(html, @"<(script|style|head)\b.*?</\1\s*>", string.Empty, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            text = Regex.Replace(text, @"<br\s*/?>|</(p|div|h[1-6]|li|tr|table|ul|ol|blockquote|pre|section|article)\s*>", "\n", RegexOptions.IgnoreCase);
+            text = Regex.Replace(Regex.Replace(text, @"\s+", " "), @"<br\s*/?>|</(p|div|h[1-6]|li|tr|table|ul|ol|blockquote|pre|section|article)\s*>", "\n", RegexOptions.IgnoreCase);
             text = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", string.Empty));
-            return text.Split('\n').Count(line => !string.IsNullOrWhiteSpace(line)) * LineHeight;
+            return text.Split('\n').Sum(line => (line.Trim().Length + LineLength - 1) / LineLength) * LineHeight;
         }
 
         private sealed class Request : IWebResourceRequest

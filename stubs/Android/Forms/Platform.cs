@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Android.Content;
 
@@ -54,8 +55,7 @@ namespace Xamarin.Forms.Platform.Android
         private void ShowPages()
         {
             var pages = new List<Page>();
-            var modals = application.MainPage?.Navigation.ModalStack;
-            var page = modals != null && modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage;
+            var page = application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? application.MainPage;
             for (; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
             {
                 pages.Add(page);
@@ -72,23 +72,11 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
 
-            for (var i = shown.Count - 1; i >= 0; i--)
-            {
-                if (!pages.Contains(shown[i]))
-                {
-                    ((IPageController)shown[i]).SendDisappearing();
-                }
-            }
-
-            var before = shown;
+            var hidden = shown.Except(pages).Reverse().ToList();
+            var appearing = pages.Except(shown).ToList();
             shown = pages;
-            foreach (var p in pages)
-            {
-                if (!before.Contains(p))
-                {
-                    ((IPageController)p).SendAppearing();
-                }
-            }
+            hidden.ForEach(p => ((IPageController)p).SendDisappearing());
+            appearing.ForEach(p => ((IPageController)p).SendAppearing());
         }
     }
 
