@@ -15,7 +15,6 @@ namespace Plugin.Calendars.Abstractions
     public class Calendar
     {
         public string Name { get; set; }
-        public string ExternalID { get; set; }
         public bool CanEditEvents { get; set; }
     }
 
@@ -27,7 +26,6 @@ namespace Plugin.Calendars.Abstractions
         public DateTime End { get; set; }
         public string Location { get; set; }
         public IList<CalendarEventReminder> Reminders { get; set; }
-        public string ExternalID { get; set; }
     }
 
     public class CalendarEventReminder
@@ -38,10 +36,7 @@ namespace Plugin.Calendars.Abstractions
 
     public enum CalendarReminderMethod
     {
-        Default,
-        Alert,
-        Email,
-        Sms
+        Default
     }
 }
 
@@ -56,19 +51,19 @@ namespace Plugin.Calendars
     {
         private static readonly object Sync = new object();
 
-        /// <summary>The device's calendars; the name is the ExternalID.</summary>
+        /// <summary>The device's calendars.</summary>
         public Task<IList<Calendar>> GetCalendarsAsync() =>
             Task.FromResult<IList<Calendar>>(Settings.Calendars().Select(entry =>
             {
                 var readOnly = entry.EndsWith(":ro", StringComparison.OrdinalIgnoreCase);
                 var name = readOnly ? entry.Substring(0, entry.Length - 3) : entry;
-                return new Calendar { Name = name, ExternalID = name, CanEditEvents = !readOnly };
+                return new Calendar { Name = name, CanEditEvents = !readOnly };
             }).ToList());
 
-        /// <summary>Adds the event (or replaces the one with its ExternalID) and gives it an ExternalID.</summary>
+        /// <summary>Adds the event to an editable calendar of the device.</summary>
         public async Task AddOrUpdateEventAsync(Calendar calendar, CalendarEvent calendarEvent)
         {
-            var deviceCalendar = (await GetCalendarsAsync()).FirstOrDefault(c => c.ExternalID == calendar?.ExternalID)
+            var deviceCalendar = (await GetCalendarsAsync()).FirstOrDefault(c => c.Name == calendar?.Name)
                 ?? throw new ArgumentException($"No calendar \"{calendar?.Name}\" on this device.", nameof(calendar));
             if (!deviceCalendar.CanEditEvents)
             {
@@ -78,8 +73,6 @@ namespace Plugin.Calendars
             lock (Sync)
             {
                 var saved = Read();
-                calendarEvent.ExternalID = calendarEvent.ExternalID ?? Guid.NewGuid().ToString("N");
-                saved.RemoveAll(s => s.Event.ExternalID == calendarEvent.ExternalID);
                 saved.Add(new SavedEvent { Calendar = deviceCalendar.Name, Event = calendarEvent });
                 File.WriteAllText(Settings.DataFile("calendar-events.json"), JsonConvert.SerializeObject(saved, Formatting.Indented));
             }

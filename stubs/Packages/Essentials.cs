@@ -3,7 +3,6 @@
 // MITEMEX_DEVICE_LOCATION.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,7 +15,6 @@ namespace Xamarin.Essentials
     public static class Preferences
     {
         private static readonly object Sync = new object();
-        private static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
         public static bool ContainsKey(string key) => Read().ContainsKey(key);
 
@@ -28,41 +26,9 @@ namespace Xamarin.Essentials
         public static bool Get(string key, bool defaultValue) =>
             bool.TryParse(Get(key, (string)null), out var value) ? value : defaultValue;
 
-        public static int Get(string key, int defaultValue) =>
-            int.TryParse(Get(key, (string)null), NumberStyles.Integer, Invariant, out var value) ? value : defaultValue;
-
-        public static long Get(string key, long defaultValue) =>
-            long.TryParse(Get(key, (string)null), NumberStyles.Integer, Invariant, out var value) ? value : defaultValue;
-
-        public static double Get(string key, double defaultValue) =>
-            double.TryParse(Get(key, (string)null), NumberStyles.Float, Invariant, out var value) ? value : defaultValue;
-
-        public static DateTime Get(string key, DateTime defaultValue) =>
-            long.TryParse(Get(key, (string)null), NumberStyles.Integer, Invariant, out var value) ? DateTime.FromBinary(value) : defaultValue;
-
-        /// <summary>A null value removes the key.</summary>
-        public static void Set(string key, string value) =>
-            Update(values =>
-            {
-                if (value == null)
-                {
-                    values.Remove(key);
-                }
-                else
-                {
-                    values[key] = value;
-                }
-            });
+        public static void Set(string key, string value) => Update(values => values[key] = value);
 
         public static void Set(string key, bool value) => Set(key, value.ToString());
-
-        public static void Set(string key, int value) => Set(key, value.ToString(Invariant));
-
-        public static void Set(string key, long value) => Set(key, value.ToString(Invariant));
-
-        public static void Set(string key, double value) => Set(key, value.ToString("R", Invariant));
-
-        public static void Set(string key, DateTime value) => Set(key, value.ToBinary().ToString(Invariant));
 
         private static Dictionary<string, string> Read()
         {
@@ -86,65 +52,34 @@ namespace Xamarin.Essentials
         }
     }
 
-    /// <summary>Each Track() call counts as one launch of the app; reading before any Track() tracks once.</summary>
+    /// <summary>Each Track() call counts as one launch of the app.</summary>
     public static class VersionTracking
     {
         private const string VersionsKey = "VersionTracking.Versions";
-        private static readonly object Sync = new object();
-        private static bool tracked;
-        private static bool firstLaunchEver;
-        private static bool firstLaunchForCurrentVersion;
         private static string trackedVersion;
 
-        /// <summary>The running app's version: the Android package's version name, else the entry assembly's.</summary>
-        public static string CurrentVersion =>
-            AppDomain.CurrentDomain.GetData("PackageVersionName") as string
-            ?? Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3)
-            ?? "1.0.0";
+        public static bool IsFirstLaunchEver { get; private set; }
 
-        public static bool IsFirstLaunchEver
-        {
-            get
-            {
-                EnsureTracked();
-                return firstLaunchEver;
-            }
-        }
+        /// <summary>The running app's version: the Android package's version name, else the entry assembly's.</summary>
+        private static string CurrentVersion =>
+            AppDomain.CurrentDomain.GetData("PackageVersionName") as string
+            ?? Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3);
 
         public static void Track()
         {
-            lock (Sync)
+            var version = CurrentVersion;
+            var seen = Preferences.Get(VersionsKey, "").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            IsFirstLaunchEver = seen.Count == 0;
+            trackedVersion = seen.Contains(version) ? null : version;
+            if (trackedVersion != null)
             {
-                var version = CurrentVersion;
-                var seen = Preferences.Get(VersionsKey, "").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                firstLaunchEver = seen.Count == 0;
-                firstLaunchForCurrentVersion = !seen.Contains(version);
-                trackedVersion = version;
-                tracked = true;
-                if (firstLaunchForCurrentVersion)
-                {
-                    seen.Add(version);
-                    Preferences.Set(VersionsKey, string.Join("|", seen));
-                }
+                seen.Add(version);
+                Preferences.Set(VersionsKey, string.Join("|", seen));
             }
         }
 
-        public static bool IsFirstLaunchForVersion(string version)
-        {
-            EnsureTracked();
-            return firstLaunchForCurrentVersion && version == trackedVersion;
-        }
-
-        private static void EnsureTracked()
-        {
-            lock (Sync)
-            {
-                if (!tracked)
-                {
-                    Track();
-                }
-            }
-        }
+        /// <summary>True when this launch is the first one of that version, which is the current one.</summary>
+        public static bool IsFirstLaunchForVersion(string version) => version == trackedVersion;
     }
 
     public static class Geolocation

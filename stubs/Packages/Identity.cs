@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Identity.Client (MSAL 2.x) (sign-in service, not served): the local account
 // (MITEMEX_ACCOUNT) signs in at once; the signed-in account and its tokens are kept in the token-cache
 // file "msal-token-cache.json" in the device data folder. An unreadable cache file is removed and the
-// read throws an MsalClientException.
+// read throws an MsalException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,6 @@ namespace Microsoft.Identity.Client
 {
     public interface IAccount
     {
-        string Username { get; }
         AccountId HomeAccountId { get; }
     }
 
@@ -69,14 +68,6 @@ namespace Microsoft.Identity.Client
         public string ErrorCode { get; }
     }
 
-    public class MsalClientException : MsalException
-    {
-        public MsalClientException(string errorCode, string errorMessage, Exception innerException = null)
-            : base(errorCode, errorMessage, innerException)
-        {
-        }
-    }
-
     public class MsalUiRequiredException : MsalException
     {
         public MsalUiRequiredException(string errorCode, string errorMessage)
@@ -92,19 +83,15 @@ namespace Microsoft.Identity.Client
 
         public PublicClientApplication(string clientId, string authority)
         {
-            ClientId = clientId;
-            Authority = authority;
         }
 
-        public string ClientId { get; }
-        public string Authority { get; }
         public string RedirectUri { get; set; }
 
         public Task<IEnumerable<IAccount>> GetAccountsAsync() =>
             Task.FromResult<IEnumerable<IAccount>>(ReadCache().Cast<IAccount>().ToList());
 
         public Task<AuthenticationResult> AcquireTokenSilentAsync(IEnumerable<string> scopes, IAccount account) =>
-            AcquireTokenSilentAsync(scopes, account, Authority, false);
+            AcquireTokenSilentAsync(scopes, account, null, false);
 
         public Task<AuthenticationResult> AcquireTokenSilentAsync(IEnumerable<string> scopes, IAccount account, string authority, bool forceRefresh)
         {
@@ -145,7 +132,6 @@ namespace Microsoft.Identity.Client
             {
                 Identifier = $"{objectId}.{Tenant}",
                 ObjectId = objectId,
-                Username = $"{objectId}@{Tenant}",
                 AccessToken = NewToken(),
                 IdToken = NewToken()
             };
@@ -194,7 +180,7 @@ namespace Microsoft.Identity.Client
                 catch (Exception ex) when (ex is JsonException || ex is IOException)
                 {
                     File.Delete(path);
-                    throw new MsalClientException("token_cache_unreadable", "The token cache could not be read.", ex);
+                    throw new MsalException("token_cache_unreadable", "The token cache could not be read.", ex);
                 }
             }
         }
@@ -206,7 +192,6 @@ namespace Microsoft.Identity.Client
         {
             public string Identifier { get; set; }
             public string ObjectId { get; set; }
-            public string Username { get; set; }
             public string AccessToken { get; set; }
             public string IdToken { get; set; }
 

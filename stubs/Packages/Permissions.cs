@@ -12,29 +12,13 @@ namespace Plugin.Permissions.Abstractions
     {
         Unknown,
         Calendar,
-        Camera,
-        Contacts,
-        Location,
-        Microphone,
-        Phone,
-        Photos,
-        Reminders,
-        Sensors,
-        Sms,
-        Storage,
-        Speech,
-        LocationAlways,
-        LocationWhenInUse,
-        MediaLibrary
+        Location
     }
 
     public enum PermissionStatus
     {
         Denied,
-        Disabled,
-        Granted,
-        Restricted,
-        Unknown
+        Granted
     }
 }
 

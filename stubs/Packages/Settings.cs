@@ -27,13 +27,8 @@ namespace MiteMex.Stubs
             }
 
             var parts = value.Split(',');
-            if (parts.Length != 2
-                || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
-                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
-            {
-                throw new FormatException($"MITEMEX_DEVICE_LOCATION must be \"lat,lon\" or \"none\", not \"{value}\".");
-            }
-
+            var lat = double.Parse(parts[0], CultureInfo.InvariantCulture);
+            var lon = double.Parse(parts[1], CultureInfo.InvariantCulture);
             return (lat, lon);
         }
 

@@ -11,15 +11,10 @@ namespace Telerik.XamarinForms.DataControls.ListView
         Manual,
     }
 
-    [Flags]
     public enum BorderLocation
     {
-        None = 0,
-        Left = 1,
-        Top = 2,
-        Right = 4,
-        Bottom = 8,
-        All = Left | Top | Right | Bottom,
+        None,
+        Top,
     }
 
     public class ListViewTemplateCell : BindableObject

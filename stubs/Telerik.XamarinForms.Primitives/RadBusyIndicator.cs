@@ -9,13 +9,6 @@ namespace Telerik.XamarinForms.Primitives
     {
         Animation1,
         Animation2,
-        Animation3,
-        Animation4,
-        Animation5,
-        Animation6,
-        Animation7,
-        Animation8,
-        Animation9,
     }
 
     public class RadBusyIndicator : Grid

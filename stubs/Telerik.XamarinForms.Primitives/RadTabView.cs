@@ -167,17 +167,9 @@ namespace Telerik.XamarinForms.Primitives
         public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(
             nameof(IsSelected), typeof(bool), typeof(TabViewHeaderItem), false);
 
-        private static readonly ControlTemplate DefaultTemplate = new ControlTemplate(() =>
-        {
-            var label = new Label();
-            label.SetBinding(Label.TextProperty, new Binding(nameof(Text), source: RelativeBindingSource.TemplatedParent));
-            return label;
-        });
-
         public TabViewHeaderItem()
         {
             HorizontalOptions = LayoutOptions.FillAndExpand;
-            ControlTemplate = DefaultTemplate;
             var tap = new TapGestureRecognizer();
             tap.Tapped += (s, e) => RadTabView.OnHeaderTapped(this);
             GestureRecognizers.Add(tap);

@@ -6,8 +6,6 @@ namespace Xamarin.Forms.GoogleMaps
     {
         Generic,
         Place,
-        SavedPin,
-        SearchResult,
     }
 
     public class Pin

@@ -10,10 +10,6 @@ namespace Xamarin.Forms.GoogleMaps
     public enum MapType
     {
         Street,
-        Satellite,
-        Hybrid,
-        Terrain,
-        None,
     }
 
     public class CameraIdledEventArgs : EventArgs
