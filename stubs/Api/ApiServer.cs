@@ -1,6 +1,6 @@
 // Replaces the app's web API (Constants.API_URI, routes under /api/) and its blob storage
 // (Constants.STORAGE_ACCOUT_URL, files under /blobs/) with one loopback server over data.json.
-using System.Globalization;
+using System.Net;
 using System.Text;
 using System.Text.Json;
 
@@ -21,8 +21,8 @@ namespace MiteMex.Api
             var app = builder.Build();
 
             var data = JsonSerializer.Deserialize<DataSet>(File.ReadAllText(Path.Combine(baseDir, "data.json")));
-            var teachers = data.Teachers.OrderBy(t => t.Id).ToList();
-            var events = data.Events.OrderBy(e => e.Id).ToList();
+            var teachers = data.Teachers;
+            var events = data.Events;
             var image = File.ReadAllBytes(Path.Combine(baseDir, "storage", "placeholder.jpg"));
             var policy = Path.Combine(baseDir, "storage", "privacy-policy.html");
 
@@ -38,13 +38,12 @@ namespace MiteMex.Api
                 Teachers = (e.Teachers ?? []).Select(FindTeacher).Where(t => t != null).Select(TeacherView).ToList()
             };
 
-            var api = app.MapGroup("/api").AddEndpointFilter(async (context, next) =>
-                HasBearerToken(context.HttpContext.Request) ? await next(context) : Results.Unauthorized());
+            var api = app.MapGroup("/api");
 
             api.MapGet("/teachers/{page:int}", (int page) => Results.Ok(Page(teachers, page).Select(TeacherView).ToList()));
             api.MapGet("/teachers/detail/{id:int}", (int id) =>
                 FindTeacher(id) is { } t ? Results.Ok(TeacherDetailView(t)) : Results.NotFound());
-            api.MapGet("/teachers/position/{longitude}/{latitude}/{distance}", (string longitude, string latitude, string distance) =>
+            api.MapGet("/teachers/position/{longitude}/{latitude}/{distance}", (double longitude, double latitude, double distance) =>
                 Near(teachers, t => t.MainLocation, longitude, latitude, distance, TeacherView));
 
             api.MapGet("/eventitems/{page:int}", (int page) => Results.Ok(Page(events, page).Select(EventView).ToList()));
@@ -52,10 +51,10 @@ namespace MiteMex.Api
                 FindEvent(id) is { } e ? Results.Ok(EventDetailView(e)) : Results.NotFound());
             api.MapGet("/eventitems/teacher/{teacherId:int}/{page:int}", (int teacherId, int page) =>
                 Results.Ok(Page(EventsOf(teacherId), page).Select(EventView).ToList()));
-            api.MapGet("/eventitems/position/{longitude}/{latitude}/{distance}", (string longitude, string latitude, string distance) =>
+            api.MapGet("/eventitems/position/{longitude}/{latitude}/{distance}", (double longitude, double latitude, double distance) =>
                 Near(events, e => e.Address, longitude, latitude, distance, EventDetailView));
             api.MapGet("/eventitems/teacher/position/{teacherId:int}/{longitude}/{latitude}/{distance}",
-                (int teacherId, string longitude, string latitude, string distance) =>
+                (int teacherId, double longitude, double latitude, double distance) =>
                     Near(EventsOf(teacherId), e => e.Address, longitude, latitude, distance, EventDetailView));
 
             api.MapGet("/geo/teachers", () => Results.Ok(teachers.Where(t => HasCoordinates(t.MainLocation)).Select(TeacherView).ToList()));
@@ -64,15 +63,15 @@ namespace MiteMex.Api
                 Results.Ok(EventsOf(teacherId).Where(e => HasCoordinates(e.Address)).Select(EventView).ToList()));
 
             app.MapGet("/blobs/teachers-images/{folder}/{id:int}.jpg", (string folder, int id) =>
-                IsFolder(folder) && FindTeacher(id) != null ? Results.Bytes(image, "image/jpeg") : Results.NotFound());
+                FindTeacher(id) != null ? Results.Bytes(image, "image/jpeg") : Results.NotFound());
             app.MapGet("/blobs/events-images/{folder}/{id:int}.jpg", (string folder, int id) =>
-                IsFolder(folder) && FindEvent(id) != null ? Results.Bytes(image, "image/jpeg") : Results.NotFound());
+                FindEvent(id) != null ? Results.Bytes(image, "image/jpeg") : Results.NotFound());
             app.MapGet("/blobs/teachers-bio/{folder}/{id:int}.html", (string folder, int id) =>
-                IsFolder(folder) && FindTeacher(id) is { } t
+                FindTeacher(id) is { } t
                     ? Html(t.Name, t.Bio, $"https://www.portal.example/teachers/{t.Id}", $"More about {t.Name}")
                     : Results.NotFound());
             app.MapGet("/blobs/events-description/{folder}/{id:int}.html", (string folder, int id) =>
-                IsFolder(folder) && FindEvent(id) is { } e
+                FindEvent(id) is { } e
                     ? Html(e.Name, e.Description, $"https://www.portal.example/events/{e.Id}", "Sign up on the portal")
                     : Results.NotFound());
             app.MapGet("/blobs/privacy-policy.html", () => Results.File(policy, "text/html; charset=utf-8"));
@@ -80,33 +79,18 @@ namespace MiteMex.Api
             return app;
         }
 
-        static bool HasBearerToken(HttpRequest request)
-        {
-            var header = request.Headers.Authorization.ToString();
-            return header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) && header.Substring(7).Trim().Length > 0;
-        }
-
         static IEnumerable<T> Page<T>(IEnumerable<T> items, int page) =>
-            page < 1 ? [] : items.Skip((page - 1) * PageSize).Take(PageSize);
-
-        static bool IsFolder(string folder) => folder == "sm" || folder == "md";
+            items.Skip((page - 1) * PageSize).Take(PageSize);
 
         static bool HasCoordinates(Place place) => place?.Latitude != null && place.Longitude != null;
 
-        static IResult Near<T>(IEnumerable<T> items, Func<T, Place> place, string longitude, string latitude, string distance, Func<T, object> view)
+        static IResult Near<T>(IEnumerable<T> items, Func<T, Place> place, double lon, double lat, double metres, Func<T, object> view)
         {
-            if (!TryParse(longitude, out var lon) || !TryParse(latitude, out var lat) || !TryParse(distance, out var metres))
-            {
-                return Results.BadRequest();
-            }
             return Results.Ok(items
                 .Where(i => HasCoordinates(place(i)) && Haversine(lat, lon, place(i).Latitude.Value, place(i).Longitude.Value) <= metres)
                 .Select(view)
                 .ToList());
         }
-
-        static bool TryParse(string text, out double value) =>
-            double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
         /// <summary>
         /// Great-circle distance in metres on a sphere of the Earth's mean radius.
@@ -120,19 +104,16 @@ namespace MiteMex.Api
             return 2 * EarthRadius * Math.Asin(Math.Min(1, Math.Sqrt(a)));
         }
 
-        static string Encode(string text) => text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
-
         static IResult Html(string title, string[] paragraphs, string link, string linkText)
         {
             var html = new StringBuilder();
             html.Append("<!DOCTYPE html>\n<html>\n<head>\n<meta charset=\"utf-8\">\n")
-                .Append("<meta name=\"viewport\" content=\"width=device-width, initial-scale=1\">\n")
-                .Append("<title>").Append(Encode(title)).Append("</title>\n</head>\n<body>\n");
+                .Append("<title>").Append(WebUtility.HtmlEncode(title)).Append("</title>\n</head>\n<body>\n");
             foreach (var paragraph in paragraphs ?? [])
             {
-                html.Append("<p>").Append(Encode(paragraph)).Append("</p>\n");
+                html.Append("<p>").Append(WebUtility.HtmlEncode(paragraph)).Append("</p>\n");
             }
-            html.Append("<p><a href=\"").Append(link).Append("\">").Append(Encode(linkText)).Append("</a></p>\n</body>\n</html>\n");
+            html.Append("<p><a href=\"").Append(link).Append("\">").Append(WebUtility.HtmlEncode(linkText)).Append("</a></p>\n</body>\n</html>\n");
             return Results.Content(html.ToString(), "text/html; charset=utf-8");
         }
     }
