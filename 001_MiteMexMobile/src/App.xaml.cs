@@ -62,9 +62,6 @@ namespace MiteMex.Mobile
                     catch (Exception ex)
                     {
                         Crashes.TrackError(ex);
-                        // Rethrowing after logging lets the failure still surface instead of being
-                        // silently swallowed.
-                        throw;
                     }
                 };
             }

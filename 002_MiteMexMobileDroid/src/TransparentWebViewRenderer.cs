@@ -14,7 +14,7 @@ namespace MiteMex.Mobile.Droid
 {
     public class TransparentWebViewRenderer : WebViewRenderer
     {
-        private static Xamarin.Forms.WebView _xwebView;
+        private Xamarin.Forms.WebView _xwebView;
         private WebView _webView;
         public TransparentWebViewRenderer(Context context) : base(context)
         {
@@ -24,23 +24,24 @@ namespace MiteMex.Mobile.Droid
         {
             base.OnElementChanged(e);
 
-            // Static, so it holds the element of the most recently attached renderer, and every
-            // client resizes that one.
+            // Each renderer's client resizes that renderer's own element.
             _xwebView = e.NewElement;
             _webView = Control;
 
             Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
-            _webView.SetWebViewClient(new ExtendedWebViewClient(Context));
+            _webView.SetWebViewClient(new ExtendedWebViewClient(Context, _xwebView));
         }
 
         private class ExtendedWebViewClient : WebViewClient
         {
             private Context _context;
+            private Xamarin.Forms.WebView _xwebView;
 
-            public ExtendedWebViewClient(Context context)
+            public ExtendedWebViewClient(Context context, Xamarin.Forms.WebView xwebView)
             {
                 _context = context;
+                _xwebView = xwebView;
             }
 
             public override async void OnPageFinished(WebView view, string url)

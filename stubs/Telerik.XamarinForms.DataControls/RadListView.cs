@@ -1,6 +1,7 @@
 // Replacement for Telerik UI for Xamarin's RadListView (outside UI library, not served): a
 // StackLayout with one child view per item of ItemsSource (the ItemTemplate's cell view, with the
-// item as its BindingContext), following collection changes on the main thread. Tapping an item
+// item as its BindingContext), following collection changes, which as with the native list must come
+// on the main thread (else they throw). Tapping an item
 // view raises ItemTapped; ScrollItemIntoView on the last item asks a load-on-demand source for more.
 using System;
 using System.Collections;
@@ -109,32 +110,34 @@ namespace Telerik.XamarinForms.DataControls
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            Run(() =>
+            if (Device.IsInvokeRequired)
             {
-                if (sender != ItemsSource)
-                {
-                    return;
-                }
+                throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+            }
 
-                if (e.Action == NotifyCollectionChangedAction.Add && e.NewStartingIndex >= 0)
+            if (sender != ItemsSource)
+            {
+                return;
+            }
+
+            if (e.Action == NotifyCollectionChangedAction.Add && e.NewStartingIndex >= 0)
+            {
+                for (var i = 0; i < e.NewItems.Count; i++)
                 {
-                    for (var i = 0; i < e.NewItems.Count; i++)
+                    var index = Math.Min(e.NewStartingIndex + i, Children.Count);
+                    // A rebuild may already show an item whose addition is reported later.
+                    if (index < Children.Count && Children[index].BindingContext == e.NewItems[i])
                     {
-                        var index = Math.Min(e.NewStartingIndex + i, Children.Count);
-                        // A rebuild may already show an item whose addition is reported later.
-                        if (index < Children.Count && Children[index].BindingContext == e.NewItems[i])
-                        {
-                            continue;
-                        }
-
-                        Children.Insert(index, CreateView(e.NewItems[i]));
+                        continue;
                     }
+
+                    Children.Insert(index, CreateView(e.NewItems[i]));
                 }
-                else
-                {
-                    Rebuild();
-                }
-            });
+            }
+            else
+            {
+                Rebuild();
+            }
         }
 
         private void Rebuild()

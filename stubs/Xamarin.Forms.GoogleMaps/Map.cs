@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.GoogleMaps' Map (a map renderer, not served): a plain View that keeps
 // its pins and visible region and raises CameraIdled as a map's camera does, once when the map is
 // first shown (it has a parent and is visible) and after each MoveToRegion, on the main thread.
+// As with the native map, MoveToRegion off the main thread throws.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -36,15 +37,13 @@ namespace Xamarin.Forms.GoogleMaps
 
         public void MoveToRegion(MapSpan mapSpan, bool animate = true)
         {
-            VisibleRegion = mapSpan;
             if (Device.IsInvokeRequired)
             {
-                Device.BeginInvokeOnMainThread(RaiseCameraIdled);
+                throw new InvalidOperationException("Not on the main thread");
             }
-            else
-            {
-                RaiseCameraIdled();
-            }
+
+            VisibleRegion = mapSpan;
+            RaiseCameraIdled();
         }
 
         protected override void OnParentSet()

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using MiteMex.Mobile.Resx;
 using MiteMex.Mobile.ViewModels;
 using Plugin.Calendars;
 using Plugin.Calendars.Abstractions;
 using Xamarin.Essentials;
+using Xamarin.Forms.GoogleMaps;
 using Xunit;
 
 namespace MiteMex.Mobile.Tests
@@ -34,9 +37,46 @@ namespace MiteMex.Mobile.Tests
             Assert.Contains("label: 13 Feb 2027\nlabel: Casa de Cultura Jesús Reyes Heroles", screen);
             Assert.Contains($"web: {Launcher.Storage}/events-description/md/1.html", screen);
             Assert.Contains("map: 1 pins\npin: Fundamentals Workshop in Coyoacán", phone.Run("tap U+F279"));
+            var map = (Map)phone.Top().FindByName("eventMap");
+            Assert.Equal(new Position(19.35, -99.162), map.VisibleRegion.Center);
 
             phone.Run("tap U+F302");
             Assert.StartsWith("page: TeacherDetail\ntitle: Ana Sofía Hernández", phone.Run("tap Ana Sofía Hernández"));
+        }
+
+        [Fact]
+        public void EventPinComesWhenTheCameraSettlesBeforeTheDetailLoads()
+        {
+            var phone = Launcher.Launch();
+            Launcher.Latency = TimeSpan.FromMilliseconds(500);
+            var map = phone.OnMainThread(() =>
+            {
+                var shown = new Map();
+                new EventDetailViewModel(1, shown);
+                shown.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(19.4326, -99.1332), Distance.FromMeters(1000)));
+                return shown;
+            });
+            for (var i = 0; i < 50 && map.Pins.Count == 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.Equal("Fundamentals Workshop in Coyoacán", Assert.Single(map.Pins).Label);
+        }
+
+        [Fact]
+        public void FailedFirstPageLeavesTheListsEmptyAndNotBusy()
+        {
+            var phone = Launcher.Launch();
+            phone.Run("tap Teachers");
+            phone.Run("tap Ana Sofía Hernández");
+            Launcher.FailWith = 503;
+            foreach (var command in new[] { "tap U+F073", "back", "back", "back", "tap Events", "back", "tap Teachers" })
+            {
+                var screen = phone.Run(command);
+                Assert.DoesNotContain("busy", screen.Split('\n'));
+                Assert.True(command == "back" || screen.Contains("list: 0 items"), screen);
+            }
         }
 
         [Fact]
@@ -81,6 +121,7 @@ namespace MiteMex.Mobile.Tests
         {
             var phone = Launcher.Launch();
             Assert.StartsWith("page: Main", phone.Run("push Title=Hello"));
+            Assert.DoesNotContain("crash:", phone.Run("push EventId=first"));
             Assert.StartsWith("page: EventDetail\ntitle: Outdoor Class in Chapultepec", phone.Run("push EventId=4"));
         }
 
@@ -89,15 +130,24 @@ namespace MiteMex.Mobile.Tests
         {
             var phone = Launcher.Launch();
             var here = new Location(19.43, -99.13);
-            phone.Run("tap Teachers");
-            var teachers = (TeacherListViewModel)phone.Top().BindingContext;
-            Assert.Equal(new[] { "Ana Sofía Hernández", "Mariana Flores Ortega" }, teachers.GetPinsFromCurrentLocationAsync(here, 10000).Result.Select(p => p.Label));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                phone.Run("tap Teachers");
+                var teachers = (TeacherListViewModel)phone.Top().BindingContext;
+                Assert.Equal(new[] { "Ana Sofía Hernández", "Mariana Flores Ortega" }, teachers.GetPinsFromCurrentLocationAsync(here, 10000).Result.Select(p => p.Label));
 
-            phone.Run("back");
-            phone.Run("tap Events");
-            var events = (EventListViewModel)phone.Top().BindingContext;
-            Assert.Equal(3, events.GetPinsFromCurrentLocationAsync(here, 10000).Result.Count);
-            Assert.Empty(events.GetPinsFromCurrentLocationAsync(here, 100).Result);
+                phone.Run("back");
+                phone.Run("tap Events");
+                var events = (EventListViewModel)phone.Top().BindingContext;
+                Assert.Equal(3, events.GetPinsFromCurrentLocationAsync(here, 10000).Result.Count);
+                Assert.Empty(events.GetPinsFromCurrentLocationAsync(here, 100).Result);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         private static MiteMex.Device.Phone OpenEvent(string calendars = null, string deny = null)

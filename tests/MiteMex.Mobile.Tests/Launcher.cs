@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
 using MiteMex.Api;
 using MiteMex.Device;
 using Xamarin.Forms;
@@ -23,6 +25,12 @@ namespace MiteMex.Mobile.Tests
 
         public static string DataFolder { get; private set; }
 
+        /// <summary>Set by a test, cleared at each launch: how long the API takes to answer.</summary>
+        public static TimeSpan Latency { get; set; }
+
+        /// <summary>Set by a test, cleared at each launch: the status of an empty answer the API gives to every request (0: none).</summary>
+        public static int FailWith { get; set; }
+
         public static string Storage => Api + "/blobs";
 
         public static Phone Launch(string preferences = Returning, string calendars = null, string deny = null)
@@ -37,6 +45,8 @@ namespace MiteMex.Mobile.Tests
             Environment.SetEnvironmentVariable("MITEMEX_DEVICE_DATA", DataFolder);
             Environment.SetEnvironmentVariable("MITEMEX_DEVICE_CALENDARS", calendars);
             Environment.SetEnvironmentVariable("MITEMEX_DEVICE_DENY", deny);
+            Latency = TimeSpan.Zero;
+            FailWith = 0;
             return Phone.Launch();
         }
 
@@ -53,6 +63,18 @@ namespace MiteMex.Mobile.Tests
         private static string StartApi()
         {
             var app = ApiServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            app.Use(async (context, next) =>
+            {
+                await Task.Delay(Latency);
+                if (FailWith == 0)
+                {
+                    await next();
+                }
+                else
+                {
+                    context.Response.StatusCode = FailWith;
+                }
+            });
             app.StartAsync().GetAwaiter().GetResult();
             var address = app.Urls.First();
             Environment.SetEnvironmentVariable("MITEMEX_API_URI", address + "/api/");

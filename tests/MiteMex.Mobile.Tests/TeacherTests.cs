@@ -23,6 +23,7 @@ namespace MiteMex.Mobile.Tests
             var screen = phone.Run("tap U+F279");
             Assert.Contains("map: 4 pins\npin: Ana Sofía Hernández | Av. Francisco Sosa 202", screen);
             var map = (Map)phone.Top().FindByName("teacherMap");
+            Assert.Equal(new Position(19.4326, -99.1332), map.VisibleRegion.Center);
             using (var icon = SKBitmap.Decode(map.Pins[0].Icon.Stream))
             {
                 Assert.Equal(0, icon.GetPixel(0, 0).Alpha);
@@ -52,6 +53,7 @@ namespace MiteMex.Mobile.Tests
             Assert.Contains("label: Ana Sofía Hernández\nlabel: General Skills\nlabel: -\nlabel: Teacher Training", screen);
             Assert.Contains($"web: {Launcher.Storage}/teachers-bio/md/1.html height 144", screen);
             Assert.Contains("map: 1 pins\npin: Ana Sofía Hernández", phone.Run("tap U+F279"));
+            Assert.Equal(new Position(19.3467, -99.1617), ((Map)phone.Top().FindByName("teacherMap")).VisibleRegion.Center);
 
             phone.Run("tap U+F302");
             screen = phone.Run("tap U+F073");

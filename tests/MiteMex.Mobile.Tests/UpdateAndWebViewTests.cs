@@ -35,17 +35,19 @@ namespace MiteMex.Mobile.Tests
         }
 
         [Fact]
-        public void WebViewHeightIsAtLeast100()
+        public void EachWebViewGetsItsOwnHeightOfAtLeast100()
         {
             var phone = Launcher.Launch();
+            var bio = phone.OnMainThread(() => new Xamarin.Forms.WebView { Source = Launcher.Storage + "/teachers-bio/md/1.html" });
             var webView = phone.OnMainThread(() => new Xamarin.Forms.WebView { Source = Launcher.Storage + "/teachers-bio/md/99.html" });
+            phone.OnMainThread(() => Platform.GetRenderer(bio));
             phone.OnMainThread(() => Platform.GetRenderer(webView));
-            for (var i = 0; i < 50 && webView.HeightRequest < 0; i++)
+            for (var i = 0; i < 50 && (webView.HeightRequest < 0 || bio.HeightRequest < 0); i++)
             {
                 Thread.Sleep(100);
             }
 
-            Assert.Equal(100, webView.HeightRequest);
+            Assert.Equal((144, 100), (bio.HeightRequest, webView.HeightRequest));
         }
     }
 }

@@ -60,9 +60,8 @@ namespace MiteMex.Mobile.Utils
         {
             try
             {
-                // Doubles go into the path in the current culture's format, so a comma decimal
-                // separator changes the URL.
-                return JsonConvert.DeserializeObject<IEnumerable<Teacher>>(await GetAsStringAsync($"teachers/position/{longitude}/{latitude}/{distance}"));
+                // Doubles go into the path in the invariant format, whatever the device's culture.
+                return JsonConvert.DeserializeObject<IEnumerable<Teacher>>(await GetAsStringAsync(FormattableString.Invariant($"teachers/position/{longitude}/{latitude}/{distance}")));
             }
             catch (Exception ex)
             {
@@ -119,7 +118,7 @@ namespace MiteMex.Mobile.Utils
         {
             try
             {
-                return JsonConvert.DeserializeObject<IEnumerable<EventDetail>>(await GetAsStringAsync($"eventitems/position/{longitude}/{latitude}/{distance}"));
+                return JsonConvert.DeserializeObject<IEnumerable<EventDetail>>(await GetAsStringAsync(FormattableString.Invariant($"eventitems/position/{longitude}/{latitude}/{distance}")));
             }
             catch (Exception ex)
             {
@@ -134,7 +133,7 @@ namespace MiteMex.Mobile.Utils
         {
             try
             {
-                return JsonConvert.DeserializeObject<IEnumerable<EventDetail>>(await GetAsStringAsync($"eventitems/teacher/position/{teacherId}/{longitude}/{latitude}/{distance}"));
+                return JsonConvert.DeserializeObject<IEnumerable<EventDetail>>(await GetAsStringAsync(FormattableString.Invariant($"eventitems/teacher/position/{teacherId}/{longitude}/{latitude}/{distance}")));
             }
             catch (Exception ex)
             {

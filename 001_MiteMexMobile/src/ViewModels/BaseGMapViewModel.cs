@@ -50,12 +50,12 @@ namespace MiteMex.Mobile.ViewModels
             }
         }
         /// <summary>
-        /// CurrentLocationAsync can return null, and then reading Latitude here throws.
+        /// Null when CurrentLocationAsync gives no location.
         /// </summary>
-        public async Task<Position> GetMyPosition()
+        public async Task<Position?> GetMyPosition()
         {
             var myLocation = await CurrentLocationAsync();
-            return new Position(myLocation.Latitude, myLocation.Longitude);
+            return myLocation == null ? (Position?)null : new Position(myLocation.Latitude, myLocation.Longitude);
         }
 
         public bool LocalizationEnabled
@@ -121,12 +121,12 @@ namespace MiteMex.Mobile.ViewModels
         #region EventHandlers
         private async void Map_CameraIdled(object sender, CameraIdledEventArgs e)
         {
-            // The pin load runs only while the map is empty. The handler unsubscribes after the
-            // first load even if no pins came back, so later camera moves never reload pins.
+            // The pin load runs only while the map is empty. The handler unsubscribes once pins are
+            // on the map, so a camera move before the data has loaded tries again.
             if (this.Map.Pins.Count == 0)
             {
                 UpdatePinsOnMap(await this.GetPinAsync());
-                this.Map.CameraIdled -= Map_CameraIdled;
+                if (this.Map.Pins.Count > 0) this.Map.CameraIdled -= Map_CameraIdled;
             }
         }
         #endregion

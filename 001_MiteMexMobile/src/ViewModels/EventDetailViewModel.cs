@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using EventDetail = MiteMex.Mobile.Models.EventDetail;
 
@@ -38,8 +39,9 @@ namespace MiteMex.Mobile.ViewModels
                     {
                         // Keeps the current zoom radius when the map has a visible region,
                         // otherwise uses 100 km. Latitude and Longitude must have values whenever
-                        // Address is set.
-                        this.Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(this.EventDetail.Address.Latitude.Value, this.EventDetail.Address.Longitude.Value), this.Map.VisibleRegion?.Radius ?? Distance.FromMeters(INITIAL_DISTANCE)));
+                        // Address is set. The map moves on the main thread.
+                        var region = MapSpan.FromCenterAndRadius(new Position(this.EventDetail.Address.Latitude.Value, this.EventDetail.Address.Longitude.Value), this.Map.VisibleRegion?.Radius ?? Distance.FromMeters(INITIAL_DISTANCE));
+                        Device.BeginInvokeOnMainThread(() => this.Map.MoveToRegion(region));
                     }
                 }
                 catch (Exception e)

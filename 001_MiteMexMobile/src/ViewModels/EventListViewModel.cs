@@ -4,9 +4,11 @@ using MiteMex.Mobile.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using EventDetail = MiteMex.Mobile.Models.EventDetail;
 using static Microsoft.AppCenter.Crashes.Crashes;
@@ -35,7 +37,7 @@ namespace MiteMex.Mobile.ViewModels
                 {
                     // The page number advances even when the request fails, so a failed page is
                     // not requested again.
-                    var result = Task.Run(async () => await ApiHelper.GetEventsAsync(_currentPage++)).GetAwaiter().GetResult();
+                    var result = Task.Run(async () => await ApiHelper.GetEventsAsync(Interlocked.Increment(ref _currentPage) - 1)).GetAwaiter().GetResult();
                     // An empty page sets HasMoreItems to false, which marks the end of the list.
                     HasMoreItems = result.Any();
                     return result;
@@ -48,11 +50,19 @@ namespace MiteMex.Mobile.ViewModels
             });
 
             // Fetches the first page in the background and shares _currentPage with the on-demand
-            // loader. IsBusy is cleared before the map is centred.
+            // loader; the list's items change on the main thread. IsBusy is cleared before the map is
+            // centred, also when the request fails.
             Task.Run(async () =>
             {
-                foreach (var item in await ApiHelper.GetEventsAsync(_currentPage++))
-                    Events.Add(item);
+                try
+                {
+                    foreach (var item in await ApiHelper.GetEventsAsync(Interlocked.Increment(ref _currentPage) - 1))
+                        Device.BeginInvokeOnMainThread(() => Events.Add(item));
+                }
+                catch (Exception e)
+                {
+                    TrackError(e);
+                }
                 IsBusy = false;
 
                 await InitMapAsync();
@@ -69,7 +79,7 @@ namespace MiteMex.Mobile.ViewModels
             {
                 try
                 {
-                    var result = ApiHelper.GetTeacherEventsAsync(teacherId, _currentPage++).GetAwaiter().GetResult();
+                    var result = ApiHelper.GetTeacherEventsAsync(teacherId, Interlocked.Increment(ref _currentPage) - 1).GetAwaiter().GetResult();
                     HasMoreItems = result.Any();
                     return result;
                 }
@@ -82,11 +92,18 @@ namespace MiteMex.Mobile.ViewModels
 
             Task.Run(async () =>
             {
-                var result = await ApiHelper.GetTeacherEventsAsync(teacherId, _currentPage++);
-                foreach (var item in result)
-                    Events.Add(item);
+                try
+                {
+                    var result = await ApiHelper.GetTeacherEventsAsync(teacherId, Interlocked.Increment(ref _currentPage) - 1);
+                    foreach (var item in result)
+                        Device.BeginInvokeOnMainThread(() => Events.Add(item));
 
-                await InitMapAsync();
+                    await InitMapAsync();
+                }
+                catch (Exception e)
+                {
+                    TrackError(e);
+                }
                 IsBusy = false;
             });
         }
@@ -185,10 +202,10 @@ namespace MiteMex.Mobile.ViewModels
         {
             var currentLocation = await CurrentLocationAsync();
             if (currentLocation != null)
-                Map.MoveToRegion(MapSpan.FromCenterAndRadius(
+                Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(
                         new Position(currentLocation.Latitude, currentLocation.Longitude),
                                     Map.VisibleRegion?.Radius ?? Distance.FromMeters(100000))
-                        , true);
+                        , true));
         }
     }
 }

@@ -4,6 +4,7 @@ using FFImageLoading;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using static Microsoft.AppCenter.Crashes.Crashes;
 
@@ -41,7 +42,7 @@ namespace MiteMex.Mobile.ViewModels
                     LocalizationEnabled = TeacherDetail.MainLocation.Latitude.HasValue && TeacherDetail.MainLocation.Longitude.HasValue;
 
                     if (LocalizationEnabled)
-                        Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(TeacherDetail.MainLocation.Latitude.Value, TeacherDetail.MainLocation.Longitude.Value), Map.VisibleRegion?.Radius ?? Distance.FromMeters(100000)), true);
+                        Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(TeacherDetail.MainLocation.Latitude.Value, TeacherDetail.MainLocation.Longitude.Value), Map.VisibleRegion?.Radius ?? Distance.FromMeters(100000)), true));
 
                 }
                 catch (Exception e)

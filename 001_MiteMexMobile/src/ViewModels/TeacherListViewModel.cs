@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Telerik.XamarinForms.DataControls.ListView;
 using MiteMex.Mobile.Utils;
 using System.Threading.Tasks;
@@ -9,6 +10,7 @@ using FFImageLoading;
 using FFImageLoading.Transformations;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace MiteMex.Mobile.ViewModels
 {
@@ -31,7 +33,7 @@ namespace MiteMex.Mobile.ViewModels
                 {
                     // The page counter advances before the result is known, so a failed request
                     // skips that page on the next call.
-                    var retVal = ApiHelper.GetTeachersAsync(_currentPage++).ConfigureAwait(true).GetAwaiter().GetResult();
+                    var retVal = ApiHelper.GetTeachersAsync(Interlocked.Increment(ref _currentPage) - 1).ConfigureAwait(true).GetAwaiter().GetResult();
                     // An empty page clears HasMoreItems, which is how the list learns to stop
                     // asking.
                     HasMoreItems = retVal.Any();
@@ -45,13 +47,20 @@ namespace MiteMex.Mobile.ViewModels
                 }
             });
             // The first page is fetched in the background so the constructor returns at once; it
-            // uses page 1 and leaves the counter at 2.
+            // uses page 1 and leaves the counter at 2. The list's items change on the main thread.
             Task.Run(async () =>
             {
-                var teachers = await ApiHelper.GetTeachersAsync(_currentPage++);
-                foreach (var teacher in teachers)
+                try
                 {
-                    Teachers.Add(teacher);
+                    var teachers = await ApiHelper.GetTeachersAsync(Interlocked.Increment(ref _currentPage) - 1);
+                    foreach (var teacher in teachers)
+                    {
+                        Device.BeginInvokeOnMainThread(() => Teachers.Add(teacher));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
                 }
                 // Busy is cleared before the map moves, so the list shows while the location is
                 // still being resolved.
@@ -145,7 +154,7 @@ namespace MiteMex.Mobile.ViewModels
             var currentLocation = await CurrentLocationAsync();
             if (currentLocation != null)
             {
-                Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(currentLocation.Latitude, currentLocation.Longitude), Map.VisibleRegion?.Radius ?? Distance.FromMeters(1000*100)), true);
+                Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(currentLocation.Latitude, currentLocation.Longitude), Map.VisibleRegion?.Radius ?? Distance.FromMeters(1000*100)), true));
             }
         }
     }
