@@ -1,8 +1,8 @@
 // Replacement for Telerik UI for Xamarin's RadListView (outside UI library, not served): a
 // StackLayout with one child view per item of ItemsSource (the ItemTemplate's cell view, with the
 // item as its BindingContext), following collection changes, which as with the native list must come
-// on the main thread (else they throw). Tapping an item
-// view raises ItemTapped; ScrollItemIntoView on the last item asks a load-on-demand source for more.
+// on the main thread (else they throw). Tapping an item view raises ItemTapped; ScrollItemIntoView
+// on the last item asks a load-on-demand source for more.
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -20,7 +20,7 @@ namespace Telerik.XamarinForms.DataControls
 
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(
             nameof(ItemTemplate), typeof(DataTemplate), typeof(RadListView), null,
-            propertyChanged: (b, o, n) => ((RadListView)b).Run(((RadListView)b).Rebuild));
+            propertyChanged: (b, o, n) => ((RadListView)b).Rebuild());
 
         public static readonly BindableProperty LayoutDefinitionProperty = BindableProperty.Create(
             nameof(LayoutDefinition), typeof(ListViewLayoutBase), typeof(RadListView), null,
@@ -81,18 +81,6 @@ namespace Telerik.XamarinForms.DataControls
             }
         }
 
-        private void Run(Action action)
-        {
-            if (Device.IsInvokeRequired)
-            {
-                Device.BeginInvokeOnMainThread(action);
-            }
-            else
-            {
-                action();
-            }
-        }
-
         private void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
         {
             if (oldSource is INotifyCollectionChanged oldNotifier)
@@ -105,7 +93,7 @@ namespace Telerik.XamarinForms.DataControls
                 newNotifier.CollectionChanged += OnCollectionChanged;
             }
 
-            Run(Rebuild);
+            Rebuild();
         }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -124,14 +112,7 @@ namespace Telerik.XamarinForms.DataControls
             {
                 for (var i = 0; i < e.NewItems.Count; i++)
                 {
-                    var index = Math.Min(e.NewStartingIndex + i, Children.Count);
-                    // A rebuild may already show an item whose addition is reported later.
-                    if (index < Children.Count && Children[index].BindingContext == e.NewItems[i])
-                    {
-                        continue;
-                    }
-
-                    Children.Insert(index, CreateView(e.NewItems[i]));
+                    Children.Insert(e.NewStartingIndex + i, CreateView(e.NewItems[i]));
                 }
             }
             else
@@ -143,12 +124,7 @@ namespace Telerik.XamarinForms.DataControls
         private void Rebuild()
         {
             Children.Clear();
-            var source = ItemsSource;
-            // An IList is read by index, so items added meanwhile by another thread cannot break it.
-            var items = source is IList list
-                ? Enumerable.Range(0, list.Count).Select(i => list[i]).ToList()
-                : source?.Cast<object>().ToList();
-            foreach (var item in items ?? Enumerable.Empty<object>())
+            foreach (var item in ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
             {
                 Children.Add(CreateView(item));
             }
