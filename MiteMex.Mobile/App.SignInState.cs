@@ -47,8 +47,8 @@ namespace MiteMex.Mobile
                 FontFamily = (OnPlatform<string>)Resources["Awesome"],
                 FontSize = 30,
                 TextColor = (Color)Resources["Primary"],
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")};
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalTextAlignment = TextAlignment.Center};
             iconLabel.SetBinding(Label.TextProperty, new TemplateBinding("Text"));
 
             // Both children share one cell, so the 5-unit bar overlays the label's bottom

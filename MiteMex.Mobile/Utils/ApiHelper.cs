@@ -43,11 +43,11 @@ namespace MiteMex.Mobile.Utils
             return await Task.FromResult(Enumerable.Empty<Teacher>());
         }
 
-        public static async Task<TeacherDetail> GetTeacherDetailAsync(int eveteacherId)
+        public static async Task<TeacherDetail> GetTeacherDetailAsync(int teacherId)
         {
             try
             {
-                return JsonConvert.DeserializeObject<TeacherDetail>(await GetAsStringAsync($"teachers/detail/{eveteacherId}"));
+                return JsonConvert.DeserializeObject<TeacherDetail>(await GetAsStringAsync($"teachers/detail/{teacherId}"));
             }
             catch (Exception ex)
             {

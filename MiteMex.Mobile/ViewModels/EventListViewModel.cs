@@ -25,7 +25,7 @@ namespace MiteMex.Mobile.ViewModels
         /// <summary>
         /// Zero means no teacher filter. The pin queries check for a value above zero.
         /// </summary>
-        private readonly int _tracherId = 0;
+        private readonly int _teacherId = 0;
 
         public EventListViewModel(Map map) : base(map)
         {
@@ -73,7 +73,7 @@ namespace MiteMex.Mobile.ViewModels
         /// </summary>
         public EventListViewModel(Map map, int teacherId) : base(map)
         {
-            _tracherId = teacherId;
+            _teacherId = teacherId;
 
             Events = new ListViewLoadOnDemandCollection(cancelationToken =>
             {
@@ -138,8 +138,8 @@ namespace MiteMex.Mobile.ViewModels
             try
             {
                 IEnumerable<EventDetail> data = null;
-                if (_tracherId > 0)
-                    data = await ApiHelper.GetEventsByTeacherAndPositionAsync(_tracherId, currentLocation.Longitude, currentLocation.Latitude, distance);
+                if (_teacherId > 0)
+                    data = await ApiHelper.GetEventsByTeacherAndPositionAsync(_teacherId, currentLocation.Longitude, currentLocation.Latitude, distance);
                 else
                     data = await ApiHelper.GetEventsByPositionAsync(currentLocation.Longitude, currentLocation.Latitude, distance);
                 foreach (var item in data)
@@ -169,8 +169,8 @@ namespace MiteMex.Mobile.ViewModels
             try
             {
                 IEnumerable<Event> data = null;
-                if (_tracherId > 0)
-                    data = await ApiHelper.GetGeoEventsForTeacherAsync(_tracherId);
+                if (_teacherId > 0)
+                    data = await ApiHelper.GetGeoEventsForTeacherAsync(_teacherId);
                 else
                     data = await ApiHelper.GetGeoEventsAsync();
                 foreach (var item in data)
@@ -204,7 +204,7 @@ namespace MiteMex.Mobile.ViewModels
             if (currentLocation != null)
                 Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(
                         new Position(currentLocation.Latitude, currentLocation.Longitude),
-                                    Map.VisibleRegion?.Radius ?? Distance.FromMeters(100000))
+                                    Map.VisibleRegion?.Radius ?? Distance.FromMeters(INITIAL_DISTANCE))
                         , true));
         }
     }

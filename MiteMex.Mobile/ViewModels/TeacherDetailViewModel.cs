@@ -42,7 +42,7 @@ namespace MiteMex.Mobile.ViewModels
                     LocalizationEnabled = TeacherDetail.MainLocation.Latitude.HasValue && TeacherDetail.MainLocation.Longitude.HasValue;
 
                     if (LocalizationEnabled)
-                        Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(TeacherDetail.MainLocation.Latitude.Value, TeacherDetail.MainLocation.Longitude.Value), Map.VisibleRegion?.Radius ?? Distance.FromMeters(100000)), true));
+                        Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(TeacherDetail.MainLocation.Latitude.Value, TeacherDetail.MainLocation.Longitude.Value), Map.VisibleRegion?.Radius ?? Distance.FromMeters(INITIAL_DISTANCE)), true));
 
                 }
                 catch (Exception e)

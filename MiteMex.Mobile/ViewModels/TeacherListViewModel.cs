@@ -146,15 +146,15 @@ namespace MiteMex.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Centres the map on the user, keeping the current visible radius or falling back to 100
-        /// km (1000*100 metres).
+        /// Centres the map on the user, keeping the current visible radius or falling back to
+        /// INITIAL_DISTANCE (100 km).
         /// </summary>
         private async Task InitMapAsync()
         {
             var currentLocation = await CurrentLocationAsync();
             if (currentLocation != null)
             {
-                Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(currentLocation.Latitude, currentLocation.Longitude), Map.VisibleRegion?.Radius ?? Distance.FromMeters(1000*100)), true));
+                Device.BeginInvokeOnMainThread(() => Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(currentLocation.Latitude, currentLocation.Longitude), Map.VisibleRegion?.Radius ?? Distance.FromMeters(INITIAL_DISTANCE)), true));
             }
         }
     }
