@@ -20,16 +20,14 @@ namespace Microsoft.Identity.Client
 
     public class AccountId
     {
-        public AccountId(string identifier, string objectId, string tenantId)
+        public AccountId(string identifier, string objectId)
         {
             Identifier = identifier;
             ObjectId = objectId;
-            TenantId = tenantId;
         }
 
         public string Identifier { get; }
         public string ObjectId { get; }
-        public string TenantId { get; }
     }
 
     public class AuthenticationResult
@@ -196,7 +194,7 @@ namespace Microsoft.Identity.Client
             public string IdToken { get; set; }
 
             [JsonIgnore]
-            public AccountId HomeAccountId => new AccountId(Identifier, ObjectId, Tenant);
+            public AccountId HomeAccountId => new AccountId(Identifier, ObjectId);
 
             public AuthenticationResult ToResult() => new AuthenticationResult(AccessToken, IdToken, this);
         }
